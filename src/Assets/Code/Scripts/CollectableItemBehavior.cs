@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CollectableItemBehavior : MonoBehaviour
+{
+	public ItemType givenItem;
+	public int amount;
+}

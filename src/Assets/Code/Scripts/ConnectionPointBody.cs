@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ConnectionPointBody : MonoBehaviour
+{
+	public ItemType fluidType;
+	public ConnectionPointType connectionPointType;
+}

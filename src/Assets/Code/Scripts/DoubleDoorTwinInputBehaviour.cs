@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DoubleDoorTwinInputBehaviour : MonoBehaviour
+{
+	public ItemType neededType;
+	public ItemType secondNeeded;
+}

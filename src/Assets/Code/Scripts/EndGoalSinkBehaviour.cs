@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EndGoalSinkBehaviour : MonoBehaviour
+{
+	public ItemType startingInput;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class InputDoorBehaviour : MonoBehaviour
+{
+	public ItemType neededType;
+}

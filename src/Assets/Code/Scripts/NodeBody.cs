@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NodeBody : MonoBehaviour
+{
+	public ConnectionPointBody[] connectionPointBodies;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ResearchNodeBehaviour : MonoBehaviour
+{
+	public int startingResearchId;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SourceMultiBehaviour : MonoBehaviour
+{
+	public ItemType fluidType;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TeleportPadBehavior : MonoBehaviour
+{
+	public ItemType fluidRequired;
+	public int group;
+}
