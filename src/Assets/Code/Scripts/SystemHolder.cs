@@ -145,7 +145,7 @@ public class SystemHolder : MonoBehaviour
 		Application.targetFrameRate = 60;
 		loadDefaultSettings();
 		loadSettings();
-		saveSettings(); // resave, so if the settings file was missing attribute that we the default on, it will be set, and editable to the user
+		saveSettings(); // resave, so if the settings file was missing an attribute that we have a default for, it will be set, and editable to the user
 
 		Debug.Log("player id: "+ playerId.ToString());
 
@@ -313,7 +313,7 @@ public class SystemSync
 		otherPlayerSyncer.sync();
 	}
 
-	// onece
+	// once
 	public unsafe void movePropsFromSceneToSystem(World world)
 	{
 		var scenePropBehaviours = GameObject.FindObjectsOfType<PropBehaviour>();
