@@ -61,7 +61,7 @@ public class SystemHolder : MonoBehaviour
 
 		try
 		{
-			playerId = new NetUid(((string)settings["playerId"]));
+			playerId = new NetUid((string)settings["playerId"]);
 		}
 		catch { } 
 	}
