@@ -231,7 +231,7 @@ namespace UnityEngine
 					behaviour.send("FixedUpdate");
 
 				Time.time += Time.fixedDeltaTime;
-				Thread.Sleep(Math.Max(0, (int)(tick * 1000 / 60 - clock.ElapsedMilliseconds)));
+				Thread.Sleep(Math.Max(0, (int)(tick * Time.fixedDeltaTime * 1000 - clock.ElapsedMilliseconds)));
 			}
 
 			Application.exitSource.Cancel();
